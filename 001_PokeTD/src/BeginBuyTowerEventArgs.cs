@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void BeginBuyTowerEventHandler(object Sender, BeginBuyTowerEventArgs e);
+}

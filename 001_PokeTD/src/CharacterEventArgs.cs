@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void CharEnteredHandler(object sender, CharacterEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void ClickedEventArgsHandler(object sender, ClickedEventArgs e);
+}

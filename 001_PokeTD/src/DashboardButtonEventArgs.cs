@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void DashboardButtonEventHandler(object Sender, DashboardButtonEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void GameBeatenEventHandler(object sender, GameBeatenEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void GameLostEventHandler(object sender, GameLostEventArgs e);
+}

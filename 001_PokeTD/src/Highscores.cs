@@ -1,0 +1,197 @@
+/*
+ * Bridges the game to an optional add-on library, HighscoreAPI.dll, reaching its types only
+ * through reflection so the game runs without it. Each call first checks that the file exists and
+ * otherwise returns a neutral value: false, -1 or null. A shared static user_id holds the
+ * logged-in member, where 1 or less means guest, and login, guest checks and submission read or
+ * fill it. Entries fetched from the library are copied field by field into the local
+ * HighscoreEntry struct.
+ */
+using System;
+using System.IO;
+
+using System.Reflection;
+
+namespace PokeTD
+{
+    /// <summary>
+    /// Holds a plain value copy of one library entry; getHighscore fills every field, leaving
+    /// defaults only in slots whose lookup failed.
+    /// </summary>
+    public struct HighscoreEntry
+    {
+        public int highscore_id;
+        public int highscore_game;
+        public int highscore_member;
+        public String highscore_guestname;
+        public int highscore_score;
+        public String highscore_log_ip;
+        public int highscore_log_time;
+
+        public int user_id;
+        public String username;
+        public String user_colour;
+        public String user_avatar_mini;
+
+        public String highscore_data;
+    }
+
+    class Highscore
+    {
+        /// <summary>
+        /// A value of 1 marks an unknown or guest user; IsGuest and submitHighscore read the stored
+        /// id again while it is still 1.
+        /// </summary>
+        public static int user_id = 1;
+        public static string HighscoreName = "";
+
+        /// <summary>
+        /// Runs once, before the first use of Highscore; without the library, HighscoreName keeps
+        /// its initial value.
+        /// </summary>
+        static Highscore()
+        {
+            if (!isHighscoreAPIAvailable()) return;
+
+
+            Assembly HighscoreAPIAssembly = Assembly.LoadFrom("HighscoreAPI.dll");
+            Type LoginType = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.LoginType");
+            MethodInfo getHighscoreName = LoginType.GetMethod("GetName");
+            // GetName is invoked as a static method, hence the null target and no arguments.
+            HighscoreName = (String)getHighscoreName.Invoke(null, null);
+        }
+
+        public static bool IsGuest()
+        {
+            // Only a still-default id triggers a read, so if the library keeps returning 1 it is
+            // asked again on every call.
+            if (user_id == 1) ReadUserId();
+            return user_id <= 1;
+        }
+
+        public static void ReadUserId()
+        {
+            if (!isHighscoreAPIAvailable()) return;
+
+            Assembly HighscoreAPIAssembly = Assembly.LoadFrom("HighscoreAPI.dll");
+            Type LoginType = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.LoginType");
+            MethodInfo readUserID = LoginType.GetMethod("ReadUserID");
+            user_id = (int)readUserID.Invoke(null, null);
+        }
+
+        public static bool LoginUser(string mail, string password, bool keep)
+        {
+            if (!isHighscoreAPIAvailable()) return false;
+
+            Assembly HighscoreAPIAssembly = Assembly.LoadFrom("HighscoreAPI.dll");
+            Type LoginType = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.LoginType");
+            MethodInfo verifyLogin = LoginType.GetMethod("VerifyLogin");
+            // VerifyLogin returns the member id, which overwrites user_id even when the login
+            // fails.
+            user_id = (int)verifyLogin.Invoke(null, new object[] { mail, password });
+
+            if (user_id <= 1) return false; // LoginFailed ("No" indicates that login failed or the guest account was used)
+
+            if (keep) // Login successfull: If option is given and login is successfull, save for next time
+            {
+                MethodInfo saveUserID = LoginType.GetMethod("SaveUserID");
+                saveUserID.Invoke(null, new object[] { user_id });
+            }
+
+            // Login successfull!
+            return true;
+        }
+
+        public static bool isHighscoreAPIAvailable()
+        {
+            // The path is relative, so it resolves against the current working directory, not
+            // necessarily the executable's folder.
+            return File.Exists("HighscoreAPI.dll");
+        }
+
+        public static int submitHighscore(int userid, String username, int score, String data="")
+        {
+            if (!isHighscoreAPIAvailable()) return -1;
+
+            // Refreshes the shared id if it is still the default, although the entry's member
+            // field comes from the userid argument.
+            if (user_id == 1) ReadUserId();
+
+            Assembly HighscoreAPIAssembly = Assembly.LoadFrom("HighscoreAPI.dll");
+            Type HighscoreAssembly = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.HighscoreAccess");
+            Type HighscoreEntryAssembly = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreEntry");
+
+            MethodInfo submit = HighscoreAssembly.GetMethod("Submit");
+            
+            Object highscore_entry = Activator.CreateInstance(HighscoreEntryAssembly);
+
+            HighscoreEntryAssembly.GetField("highscore_score").SetValue(highscore_entry, score);
+            HighscoreEntryAssembly.GetField("highscore_guestname").SetValue(highscore_entry, username);
+            HighscoreEntryAssembly.GetField("highscore_member").SetValue(highscore_entry, userid);
+            // When data is empty, the library entry keeps its default highscore_data.
+            if (data != "") HighscoreEntryAssembly.GetField("highscore_data").SetValue(highscore_entry, data);
+
+            Object highscoreaccess = Activator.CreateInstance(HighscoreAssembly);
+
+            if ((bool)submit.Invoke(highscoreaccess, new Object[] { highscore_entry })) return -1; // submitting failed
+
+            return 0;
+        }
+
+        public static HighscoreEntry[] getHighscore()
+        {
+            if (!isHighscoreAPIAvailable()) return null;
+
+            Assembly HighscoreAPIAssembly = Assembly.LoadFrom("HighscoreAPI.dll");
+            Type HighscoreAssembly = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.HighscoreAccess");
+            MethodInfo get = HighscoreAssembly.GetMethod("Get");
+            Type HighscoreDataAssembly = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreData");
+            Type HighscoreEntryAssembly = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreEntry");
+
+            Object highscoreaccess = Activator.CreateInstance(HighscoreAssembly);
+
+            // Get takes no arguments and returns the library's data object, whose list field holds
+            // the entries.
+            Object highscoredata = get.Invoke(highscoreaccess, new object[] {});
+
+            FieldInfo[] fields = HighscoreDataAssembly.GetFields();
+            Object dictionary = HighscoreDataAssembly.GetField("list").GetValue(highscoredata);
+            Object dictionaryValues = dictionary.GetType().GetMethod("get_Values").Invoke(dictionary, new object[] { });
+            // The entry count comes from the collection's Values, reached through property getters
+            // by name.
+            int countHighscore = (int)dictionaryValues.GetType().GetMethod("get_Count").Invoke(dictionaryValues, new Object[] { });
+            HighscoreEntry[] highscores = new HighscoreEntry[countHighscore];
+            MethodInfo[] methods = dictionary.GetType().GetMethods();
+            for (int i = 0; i < countHighscore; i++)
+            {
+                highscores[i] = new HighscoreEntry();
+                Object entry;
+                try
+                {
+                    // Entries are looked up by key i + 1, so keys are expected to run 1..count; if
+                    // a lookup throws, for example with keys 1, 2 and 4, slot 2 stays a default
+                    // entry of zeros and nulls.
+                    entry = dictionary.GetType().GetMethod("get_Item").Invoke(dictionary, new object[] { i + 1 });
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                // Each field is cast to the local type, so a library field of a different type
+                // throws InvalidCastException here.
+                highscores[i].highscore_id = (int)HighscoreEntryAssembly.GetField("highscore_id").GetValue(entry);
+                highscores[i].highscore_game = (int)HighscoreEntryAssembly.GetField("highscore_game").GetValue(entry);
+                highscores[i].highscore_member = (int)HighscoreEntryAssembly.GetField("highscore_member").GetValue(entry);
+                highscores[i].highscore_guestname = (string)HighscoreEntryAssembly.GetField("highscore_guestname").GetValue(entry);
+                highscores[i].highscore_score = (int)HighscoreEntryAssembly.GetField("highscore_score").GetValue(entry);
+                highscores[i].highscore_log_ip = (string)HighscoreEntryAssembly.GetField("highscore_log_ip").GetValue(entry);
+                highscores[i].highscore_log_time = (int)HighscoreEntryAssembly.GetField("highscore_log_time").GetValue(entry);
+                highscores[i].user_id = (int)HighscoreEntryAssembly.GetField("user_id").GetValue(entry);
+                highscores[i].username = (string)HighscoreEntryAssembly.GetField("username").GetValue(entry);
+                highscores[i].user_colour = (string)HighscoreEntryAssembly.GetField("user_colour").GetValue(entry);
+                highscores[i].user_avatar_mini = (string)HighscoreEntryAssembly.GetField("user_avatar_mini").GetValue(entry);
+                highscores[i].highscore_data = (string)HighscoreEntryAssembly.GetField("highscore_data").GetValue(entry);
+            }
+            return highscores;
+        }
+    }
+}

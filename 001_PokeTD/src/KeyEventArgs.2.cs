@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void KeyEventHandler(object sender, KeyEventArgs e);
+}

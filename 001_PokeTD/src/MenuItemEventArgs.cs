@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void MenuItemEventHandler(object Sender, MenuItemEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace PokeTD
+{
+    public enum ScreenState
+    {
+        TransitionOn,
+        Active,
+        TransitionOff,
+        Hidden,
+    }
+}

@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void TowerBuyTableEntryEventHandler(object Sender, TowerBuyTableEntryEventArgs e);
+}

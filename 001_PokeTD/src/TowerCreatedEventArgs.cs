@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void TowerCreatedEventHandler(object sender, TowerCreatedEventArgs e, Tower createdTower);
+}

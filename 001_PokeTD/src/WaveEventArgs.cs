@@ -1,0 +1,4 @@
+namespace PokeTD
+{
+    public delegate void WaveEventHandler(object Sender, WaveEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace HighscoreReader
+{
+    public interface IHighscoreAccess
+    {
+        HighscoreData Get();
+        bool Submit(HighscoreEntry Data);
+    }
+}
