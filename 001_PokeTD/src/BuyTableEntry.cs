@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Input;
 
 namespace PokeTD
 {
-    public delegate void TowerBuyTableEntryEventHandler(Object sender, TowerBuyTableEntryEventArgs e);
-
     class BuyTableEntry
     {
         #region Felder

@@ -9,8 +9,6 @@ using PokeData;
 
 namespace PokeTD
 {
-    public delegate void ClickedEventArgsHandler(object sender, ClickedEventArgs e);
-
     class Dashboard
     {
         #region Felder

@@ -14,7 +14,6 @@ using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -178,6 +177,9 @@ namespace PokeTD
                     }
 
                     FileInfo[] miscfiles = dir.GetFiles("MiscGfx/*.*");
+                    // Index 0 is the free-tile marker and 1 the blocked-tile marker, so the list
+                    // is taken in name order.
+                    Array.Sort(miscfiles, (a, b) => string.CompareOrdinal(a.Name, b.Name));
                     List<Texture2D> misc = new List<Texture2D>();
                     foreach (FileInfo fi in miscfiles)
                     {

@@ -13,28 +13,6 @@ using System.Reflection;
 
 namespace PokeTD
 {
-    /// <summary>
-    /// Holds a plain value copy of one library entry; getHighscore fills every field, leaving
-    /// defaults only in slots whose lookup failed.
-    /// </summary>
-    public struct HighscoreEntry
-    {
-        public int highscore_id;
-        public int highscore_game;
-        public int highscore_member;
-        public String highscore_guestname;
-        public int highscore_score;
-        public String highscore_log_ip;
-        public int highscore_log_time;
-
-        public int user_id;
-        public String username;
-        public String user_colour;
-        public String user_avatar_mini;
-
-        public String highscore_data;
-    }
-
     class Highscore
     {
         /// <summary>
@@ -132,7 +110,7 @@ namespace PokeTD
 
             Object highscoreaccess = Activator.CreateInstance(HighscoreAssembly);
 
-            if ((bool)submit.Invoke(highscoreaccess, new Object[] { highscore_entry })) return -1; // submitting failed
+            if (!(bool)submit.Invoke(highscoreaccess, new Object[] { highscore_entry })) return -1; // submitting failed
 
             return 0;
         }

@@ -17,8 +17,6 @@ using System.IO;
 using System.Net;
 using System.Globalization;
 
-using PokeTD.Persistent;
-
 namespace PokeTD
 {
     class HighscoreScreen : GameScreen
@@ -205,7 +203,7 @@ namespace PokeTD
                         //Fetch Image
                         try
                         {
-                            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create("http://files.example/user/avatare/" + he.user_avatar_mini);
+                            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create((Environment.GetEnvironmentVariable("PRIRETO_AVATAR_URL") ?? "http://files.example/user/avatare/") + he.user_avatar_mini);
                             Stream imageStream = webRequest.GetResponse().GetResponseStream();
                             // The response is copied into memory and rewound to position 0, so
                             // Texture2D.FromStream reads the image from its start.

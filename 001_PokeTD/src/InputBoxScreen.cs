@@ -112,7 +112,7 @@ namespace PokeTD
             // Only characters in this fixed list are appended; IndexOf returns -1 for anything
             // else. The list has no control characters, so Backspace's character is dropped here
             // and deletion is left to KeyPressed.
-            if ("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ1234567890 !()=üöäüÜÖÄß?-_"
+            if ("abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ1234567890 !()=üöäüÜÖÄß?-_@."
                 .IndexOf(e.Character) == -1) {
                     return;
             }

@@ -101,7 +101,7 @@ namespace PokeTD
                 if (type.Equals("png"))
                 {
                     System.IO.MemoryStream ms = new System.IO.MemoryStream(data);
-                    tileset.Add(ID, Texture2D.FromStream(ScreenManager.GraphicsDevice, ms, 32, 32, true));
+                    tileset.Add(ID, Texture2D.FromStream(ScreenManager.GraphicsDevice, ms));
 
                 }
             }

@@ -1,9 +1,0 @@
-namespace PokeTD
-{
-    public enum DashboardState
-    {
-        BuyTower = 0,
-        UpgradeTower = 1,
-        none = 2,
-    }
-}
