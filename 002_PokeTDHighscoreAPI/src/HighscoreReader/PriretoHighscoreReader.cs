@@ -34,7 +34,7 @@ namespace HighscoreReader
     public class PriretoHighscoreReader : IHighscoreAccess
     {
 
-        public static string Url = "http://api.prireto.net/highscores";
+        public static string Url = Environment.GetEnvironmentVariable("PRIRETO_HIGHSCORE_URL") ?? "http://api.prireto.net/highscores";
         private string GameID;
         private int GameIDi;
 

@@ -13,7 +13,7 @@ namespace PokeTDHighscoreAPI
 
         public static int VerifyLogin(String mail, String password)
         {
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("https://user.prireto.net/anmeldung.php");
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(Environment.GetEnvironmentVariable("PRIRETO_LOGIN_URL") ?? "https://user.prireto.net/anmeldung.php");
             CookieContainer cc = new CookieContainer();
             req.CookieContainer = cc;
             string postData = "do=login&email="+Uri.EscapeDataString(mail ?? "")+"&passwort="+Uri.EscapeDataString(password ?? "")+"&return=&dauer=1";
