@@ -3,6 +3,7 @@
  * stubs/ listening on a free local port that the settings point at.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -10,7 +11,9 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using PokeTD;
 using Xunit;
 
@@ -41,7 +44,12 @@ namespace PokeTD.Tests
 
             Game = new Game1();
             Game.RunOneFrame();
+            StartScreens = Screens.GetScreens();
+            StartMusic = MediaPlayer.State;
         }
+
+        internal GameScreen[] StartScreens;
+        internal MediaState StartMusic;
 
         internal ScreenManager Screens => Game.Components.OfType<ScreenManager>().Single();
 
@@ -49,6 +57,32 @@ namespace PokeTD.Tests
         {
             for (int i = 0; i < count; i++)
                 Game.RunOneFrame();
+        }
+
+        /// <summary>
+        /// Replaces every screen by the given ones.
+        /// </summary>
+        internal void Show(params GameScreen[] screens)
+        {
+            foreach (GameScreen screen in Screens.GetScreens())
+                Screens.RemoveScreen(screen);
+            foreach (GameScreen screen in screens)
+                Screens.AddScreen(screen);
+            Frames(2);
+        }
+
+        internal static Map LoadMap(string name) =>
+            new Map(Vector2.Zero, new List<Texture2D>(), Path.Combine("Maps", name + ".map"));
+
+        /// <summary>
+        /// A round on a shipped map, as the map list starts it.
+        /// </summary>
+        internal GameplayScreen StartGame(string mapName)
+        {
+            var tiles = Enumerable.Range(0, 4).Select(i => new Texture2D(Game.GraphicsDevice, 32, 32)).ToList();
+            var screen = new GameplayScreen(new Map(Vector2.Zero, tiles, Path.Combine("Maps", mapName + ".map")));
+            Show(screen);
+            return screen;
         }
 
         internal T Top<T>() where T : GameScreen => Screens.GetScreens().OfType<T>().Last();
@@ -61,8 +95,41 @@ namespace PokeTD.Tests
             screen.HandleInput(new GameTime(), new InputState { CurrentKeyboardState = new KeyboardState(keys) });
         }
 
-        internal static T Field<T>(object owner, string name) =>
-            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        internal static void Click(GameScreen screen, int x, int y, params Keys[] keys)
+        {
+            screen.HandleInput(new GameTime(), new InputState
+            {
+                CurrentKeyboardState = new KeyboardState(keys),
+                CurrentMouseState = new MouseState(x, y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released)
+            });
+        }
+
+        /// <summary>
+        /// Types into the screens that listen to the window's text input.
+        /// </summary>
+        internal static void Type(string text)
+        {
+            var charEntered = (Delegate)typeof(InputEvent).GetField("CharEntered", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            foreach (char c in text)
+                charEntered.DynamicInvoke(null, new CharacterEventArgs(c));
+        }
+
+        internal static void KeyDown(Keys key)
+        {
+            var keyDown = (Delegate)typeof(InputEvent).GetField("KeyDown", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            keyDown.DynamicInvoke(null, new KeyEventArgs(key));
+        }
+
+        internal static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            throw new MissingFieldException(name);
+        }
 
         public void Dispose() => Game.Dispose();
     }
