@@ -2,10 +2,11 @@
  * Shows a centred popup over the darkened screens beneath it, and plays an optional song. Every
  * constructor ends up in the one that takes includeUsageText. HandleInput raises Accepted or
  * Cancelled and then exits the screen. When the usage text is left out, the box is info-only, and
- * any left click or pressed key also accepts it. Activate must run before Draw, because it loads
+ * any left click or newly pressed key also accepts it. Activate must run before Draw, because it loads
  * the gradient texture that Draw stretches behind the measured message.
  */
 using System;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -154,13 +155,13 @@ namespace PokeTD
                 ExitScreen();
             }
 
-            // Info-only boxes treat a left click or any currently held key as acceptance.
+            // Info-only boxes treat a left click or a newly pressed key as acceptance, so the key
+            // that opened the box, still held, does not close it at once.
             if (isInfoOnly)
             {
 
-                if (input.IsLeftClick() || input.CurrentKeyboardState.GetPressedKeys().Length > 0)
+                if (input.IsLeftClick() || input.CurrentKeyboardState.GetPressedKeys().Any(key => input.LastKeyboardState.IsKeyUp(key)))
                 {
-                    Thread.Sleep(100);//Prevent insta-close
                     if (Accepted != null)
                         Accepted(this, EventArgs.Empty);
 

@@ -46,8 +46,14 @@ namespace PokeTD.Tests
             KeyDown(Keys.Back);
             Press(f.Top<InputBoxScreen>(), Keys.Enter);
 
-            Assert.Equal("Highscore erfolgreich eingetragen!", Field<string>(f.Top<MessageBoxScreen>(), "message"));
+            var result = f.Top<MessageBoxScreen>();
+            Assert.Equal("Highscore erfolgreich eingetragen!", Field<string>(result, "message"));
             Assert.Contains(new HighscoreAccess().Get().list.Values, e => e.highscore_guestname == "Gary Eich!" && e.highscore_data == "map:Wiesental");
+
+            // The Enter that closed the name box, still held, leaves the result on the screen.
+            var held = new KeyboardState(Keys.Enter);
+            result.HandleInput(new Microsoft.Xna.Framework.GameTime(), new InputState { CurrentKeyboardState = held, LastKeyboardState = held });
+            Assert.False(result.IsExiting);
 
             Press(f.Top<MessageBoxScreen>(), Keys.Enter);
             f.Frames(90);
