@@ -71,8 +71,8 @@ namespace PokeTD.Tests
             Frames(2);
         }
 
-        internal static Map LoadMap(string name) =>
-            new Map(Vector2.Zero, new List<Texture2D>(), Path.Combine("Maps", name + ".map"));
+        internal static Map LoadMap(string name, List<Texture2D> tiles = null) =>
+            new Map(Vector2.Zero, tiles ?? new List<Texture2D>(), Path.Combine("Maps", name + ".map"));
 
         /// <summary>
         /// A round on a shipped map, as the map list starts it.
@@ -80,7 +80,7 @@ namespace PokeTD.Tests
         internal GameplayScreen StartGame(string mapName)
         {
             var tiles = Enumerable.Range(0, 4).Select(i => new Texture2D(Game.GraphicsDevice, 32, 32)).ToList();
-            var screen = new GameplayScreen(new Map(Vector2.Zero, tiles, Path.Combine("Maps", mapName + ".map")));
+            var screen = new GameplayScreen(LoadMap(mapName, tiles));
             Show(screen);
             return screen;
         }
@@ -109,16 +109,14 @@ namespace PokeTD.Tests
         /// </summary>
         internal static void Type(string text)
         {
-            var charEntered = (Delegate)typeof(InputEvent).GetField("CharEntered", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             foreach (char c in text)
-                charEntered.DynamicInvoke(null, new CharacterEventArgs(c));
+                RaiseInputEvent("CharEntered", new CharacterEventArgs(c));
         }
 
-        internal static void KeyDown(Keys key)
-        {
-            var keyDown = (Delegate)typeof(InputEvent).GetField("KeyDown", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            keyDown.DynamicInvoke(null, new KeyEventArgs(key));
-        }
+        internal static void KeyDown(Keys key) => RaiseInputEvent("KeyDown", new KeyEventArgs(key));
+
+        static void RaiseInputEvent(string name, EventArgs e) =>
+            ((Delegate)typeof(InputEvent).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke(null, e);
 
         internal static T Field<T>(object owner, string name)
         {
