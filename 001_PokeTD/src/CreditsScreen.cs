@@ -44,6 +44,11 @@ namespace PokeTD
             }
         }
 
+        public override void Unload()
+        {
+            backgroundLayer.Dispose();
+        }
+
         public override void HandleInput(GameTime gameTime, InputState input)
         {
             if (inputExit.Evaluate(input))

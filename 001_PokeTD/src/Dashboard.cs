@@ -96,8 +96,6 @@ namespace PokeTD
             wavebutton.DashboardButtonClicked += new DashboardButtonEventHandler(wavebutton_DashboardButtonClicked);
 
             DashboardButton nextpagebutton = new DashboardButton(">>>", true, new Rectangle(100, 235, 75, 20));
-            if (!nextpagepossible)
-                nextpagebutton.isActive = false;
             nextpagebutton.DashboardButtonClicked += new DashboardButtonEventHandler(NextPageButton_DashboardButtonClicked);
 
             DashboardButton previouspagebutton = new DashboardButton("<<<", false, new Rectangle(15, 235, 75, 20));
@@ -138,6 +136,8 @@ namespace PokeTD
             }
 
             updateTowerBuyTable();
+            if (!nextpagepossible)
+                nextpagebutton.isActive = false;
         }
 
         #endregion Konstruktor

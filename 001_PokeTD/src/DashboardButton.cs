@@ -183,7 +183,8 @@ namespace PokeTD
             {
                 spritebatch.Draw(_inactiveTexture, _position, Color.White);
             }
-            spritebatch.DrawString(_font, _Caption, new Vector2(_position.X + 5, _position.Y), _textColor);
+            if (_font != null)
+                spritebatch.DrawString(_font, _Caption, new Vector2(_position.X + 5, _position.Y), _textColor);
         }
     }
 }

@@ -134,9 +134,9 @@ namespace PokeTD
                     }
 
                     FileInfo[] creepsfxfiles = dir.GetFiles("Sfx/Creeps/*.*");
-                    // The number of sounds requested comes from the count of files under Creeps,
-                    // and each sound is loaded by its bare index.
-                    for (int i = 0; i < creepfiles.Length; i++)
+                    // The number of sounds requested comes from the count of files under
+                    // Sfx/Creeps, and each sound is loaded by its bare index.
+                    for (int i = 0; i < creepsfxfiles.Length; i++)
                     {
                         creepsfx.Add(content.Load<SoundEffect>("Sfx/Creeps/" + i));
                     }

@@ -204,7 +204,8 @@ namespace PokeTD
                         try
                         {
                             HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create((Environment.GetEnvironmentVariable("PRIRETO_AVATAR_URL") ?? "http://files.example/user/avatare/") + he.user_avatar_mini);
-                            Stream imageStream = webRequest.GetResponse().GetResponseStream();
+                            using WebResponse response = webRequest.GetResponse();
+                            using Stream imageStream = response.GetResponseStream();
                             // The response is copied into memory and rewound to position 0, so
                             // Texture2D.FromStream reads the image from its start.
                             MemoryStream ms = new MemoryStream();
@@ -235,8 +236,13 @@ namespace PokeTD
         /// </summary>
         public override void Unload()
         {
-            // Releases the fonts and textures loaded through this screen's own ContentManager.
+            // Releases the fonts and textures loaded through this screen's own ContentManager, the
+            // textures built here, and the key handler added in the constructor.
             content.Unload();
+            backgroundLayer.Dispose();
+            foreach (Texture2D avatar in AvatarCache.Values)
+                avatar.Dispose();
+            InputEvent.KeyDown -= new KeyEventHandler(InputEvent_KeyDown);
         }
 
 

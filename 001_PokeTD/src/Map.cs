@@ -31,9 +31,9 @@ namespace PokeTD
 
         public void loadMap(string path)
         {
-            System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            using System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.MemoryStream memoryStream;
-            System.Resources.ResourceReader reader = new System.Resources.ResourceReader(path);
+            using System.Resources.ResourceReader reader = new System.Resources.ResourceReader(fs);
 
             byte[] data;
             string type;
@@ -87,12 +87,12 @@ namespace PokeTD
         {
             List<Block> nachbarnAnalyisieren = new List<Block>();
 
-            vs.Distance = 0;
-
             foreach (Block block in _Blocks)
             {
                 block.reset();
             }
+
+            vs.Distance = 0;
 
             List<Block> l = getNeighborsOf(vs, flying);
             for (int i = 0; i < l.Count; i++)

@@ -89,7 +89,7 @@ namespace PokeTD
         {
             Dictionary<string, Texture2D> tileset = new Dictionary<string, Texture2D>();
 
-            System.Resources.ResourceReader reader = new System.Resources.ResourceReader(path);
+            using System.Resources.ResourceReader reader = new System.Resources.ResourceReader(path);
             System.Collections.IDictionaryEnumerator en = reader.GetEnumerator();
 
             while (en.MoveNext())

@@ -157,7 +157,7 @@ namespace PokeTD
 
             // Info-only boxes treat a left click or a newly pressed key as acceptance, so the key
             // that opened the box, still held, does not close it at once.
-            if (isInfoOnly)
+            else if (isInfoOnly)
             {
 
                 if (input.IsLeftClick() || input.CurrentKeyboardState.GetPressedKeys().Any(key => input.LastKeyboardState.IsKeyUp(key)))

@@ -23,7 +23,8 @@ namespace PokeTD
                 EffectTexture = Globals.Content.Load<Texture2D>("MiscGfx/tower_burn");
             }
 
-            for (int i = 0; i < Random.Next(15, 35); i++)
+            int particleCount = Random.Next(15, 35);
+            for (int i = 0; i < particleCount; i++)
             {
                 int distX = Random.Next(-20, 20);
                 int distY = Random.Next(-20, 20);

@@ -51,7 +51,8 @@ namespace PokeTD
         {
             if(_displaytime <= 0)
             {
-                int FadePercent = (int)_fadetime / (int)_ofadetime * 255;
+                _fadetime = System.Math.Max(_fadetime - gt.ElapsedGameTime.Milliseconds, 0);
+                int FadePercent = _ofadetime > 0 ? (int)(_fadetime / _ofadetime * 255) : 0;
                 _color.A = (byte)FadePercent;
             }
             else

@@ -21,6 +21,7 @@ namespace PokeTD
         int _secondsToNextWave;
         double _spawnTime;
         SoundEffect deathsound;
+        static Texture2D healthbarTexture;
         #region Properties
         List<Creep> _creeps = new List<Creep>();
 
@@ -276,6 +277,7 @@ namespace PokeTD
                     if(moneyDrawData[i][0] > 0.5f)
                     {
                         moneyDrawData.Remove(moneyDrawData[i]);
+                        i--;
                     }
                 }
             }
@@ -321,8 +323,12 @@ namespace PokeTD
                     #region healthbars
                     if (c.HP < c.MaxHP)
                     {
-                        Texture2D tex = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
-                        tex.SetData<Color>(new Color[] { Color.White });
+                        if (healthbarTexture == null)
+                        {
+                            healthbarTexture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
+                            healthbarTexture.SetData<Color>(new Color[] { Color.White });
+                        }
+                        Texture2D tex = healthbarTexture;
                         Rectangle s1 = new Rectangle((int)crppos.X + 4, (int)crppos.Y, 24, 4);
                         Rectangle s2 = new Rectangle((int)crppos.X + 4, (int)crppos.Y, (int)(c.HP * 24f / c.MaxHP), 4);
                         spriteBatch.Draw(tex, s1, Color.Red);

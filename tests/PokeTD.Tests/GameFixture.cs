@@ -116,7 +116,7 @@ namespace PokeTD.Tests
         internal static void KeyDown(Keys key) => RaiseInputEvent("KeyDown", new KeyEventArgs(key));
 
         static void RaiseInputEvent(string name, EventArgs e) =>
-            ((Delegate)typeof(InputEvent).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).DynamicInvoke(null, e);
+            ((Delegate)typeof(InputEvent).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))?.DynamicInvoke(null, e);
 
         internal static T Field<T>(object owner, string name)
         {

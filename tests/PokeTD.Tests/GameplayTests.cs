@@ -132,6 +132,20 @@ namespace PokeTD.Tests
         }
 
         [Fact]
+        public void AMessageFadesOutOverItsFadeTime()
+        {
+            var message = new UIMessage("Du hast 1 Leben verloren!", Color.DarkRed, 0, 100, null);
+            message.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(50)));
+            Assert.Equal(127, message.Color.A);
+            message.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(60)));
+            Assert.Equal(0, message.Color.A);
+
+            var noFade = new UIMessage("", Color.DarkRed, 0, 0, null);
+            noFade.Update(Tick);
+            Assert.Equal(0, noFade.Color.A);
+        }
+
+        [Fact]
         public void CreepsAreReroutedAroundANewTowerAndFlyersTakeTheirOwnPath()
         {
             waves.Next();
@@ -163,6 +177,27 @@ namespace PokeTD.Tests
             Assert.Equal(money + first.MoneyPerKill, player.Money);
             Assert.NotEmpty(Field<List<float[]>>(waves.WavesList[0], "moneyDrawData"));
             Assert.NotEmpty(Field<List<Particle>>(Globals.ParticleSystem, "Particles"));
+        }
+
+        [Fact]
+        public void HealthBarsOfDamagedCreepsMakeNoNewTextureEachFrame()
+        {
+            waves.Next();
+            Run(120);
+            Creep creep = waves.WavesList[0].Creeps.First(c => c.isSpawned);
+            creep.HP = creep.MaxHP - 1;
+
+            var resources = (HashSet<WeakReference>)typeof(Microsoft.Xna.Framework.Graphics.GraphicsDevice)
+                .GetField("_resources", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(f.Game.GraphicsDevice);
+            int before = resources.Count;
+            var spriteBatch = f.Screens.SpriteBatch;
+            for (int i = 0; i < 20; i++)
+            {
+                spriteBatch.Begin();
+                waves.WavesList[0].Draw(spriteBatch, Field<Microsoft.Xna.Framework.Graphics.SpriteFont>(screen, "font"));
+                spriteBatch.End();
+            }
+            Assert.True(resources.Count <= before + 1);
         }
 
         [Fact]
@@ -229,6 +264,21 @@ namespace PokeTD.Tests
             Assert.Equal(900, player.Money);
             Assert.False(map.GetBlock(3, 3).HasTower);
             Assert.Equal(DashboardState.none, dashboard.State);
+        }
+
+        [Fact]
+        public void AButtonWithoutAFontIsDrawnInactive()
+        {
+            var button = new DashboardButton("Weiter", true, new Rectangle(100, 370, 75, 20))
+            {
+                inactiveTexture = new Microsoft.Xna.Framework.Graphics.Texture2D(f.Game.GraphicsDevice, 1, 1)
+            };
+            button.Update();
+            Assert.False(button.isActive);
+            var spriteBatch = new Microsoft.Xna.Framework.Graphics.SpriteBatch(f.Game.GraphicsDevice);
+            spriteBatch.Begin();
+            button.Draw(spriteBatch);
+            spriteBatch.End();
         }
 
         [Fact]

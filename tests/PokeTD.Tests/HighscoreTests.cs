@@ -26,6 +26,10 @@ namespace PokeTD.Tests
             Assert.True(data.status);
             Assert.Contains(data.list.Values, e => e.highscore_guestname == "Rocko" && e.highscore_score == 4711 && e.highscore_data == "map:Wiesental");
             Assert.DoesNotContain(data.list.Values, e => e.highscore_guestname == "Falsch");
+
+            var otherGame = new PriretoHighscoreReader("GAME_SECRET_PLACEHOLDER", 4);
+            Assert.True(otherGame.Submit(Score(1, "Rocko", 4713, "Berg & Tal #2")));
+            Assert.Contains(otherGame.Get().list.Values, e => e.highscore_data == "map:Berg & Tal #2");
         }
 
         GameplayScreen LoseAGame()
@@ -55,7 +59,10 @@ namespace PokeTD.Tests
             result.HandleInput(new Microsoft.Xna.Framework.GameTime(), new InputState { CurrentKeyboardState = held, LastKeyboardState = held });
             Assert.False(result.IsExiting);
 
-            Press(f.Top<MessageBoxScreen>(), Keys.Enter);
+            int accepted = 0;
+            result.Accepted += (s, e) => accepted++;
+            Press(result, Keys.Enter);
+            Assert.Equal(1, accepted);
             f.Frames(90);
             Assert.Collection(f.Screens.GetScreens(), s => Assert.IsType<BackgroundScreen>(s), s => Assert.IsType<MainMenuScreen>(s));
         }
@@ -112,6 +119,10 @@ namespace PokeTD.Tests
 
             Press(screen, Keys.Escape);
             Assert.True(screen.IsExiting);
+            f.Frames(40);
+            Assert.DoesNotContain(screen, f.Screens.GetScreens());
+            KeyDown(Keys.Left);
+            Assert.Equal("Wiesental", Field<string>(screen, "chosenMap"));
         }
     }
 }

@@ -85,7 +85,7 @@ namespace HighscoreReader
             data = data + "&log_time=" + now.ToString();
             data = data + "&checksum=" + calc_checksum(Data.highscore_score, "", now);
             if (!(Data.highscore_data == ""))
-                data = data + "&data=" + Data.highscore_data;
+                data = data + "&data=" + Uri.EscapeDataString(Data.highscore_data ?? "");
             string ret = HttpRequest(Url + "?" + data, "get");
             if(ret == "{\"status\":false}")
             {

@@ -24,7 +24,7 @@ namespace PokeTDHighscoreAPI
             Stream sout = req.GetRequestStream();
             sout.Write(send, 0, send.Length);
             sout.Close();
-            WebResponse rsp = req.GetResponse();
+            using WebResponse rsp = req.GetResponse();
             foreach (Cookie c in cc.GetCookies(req.RequestUri))
             {
                 try
