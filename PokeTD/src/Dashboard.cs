@@ -25,7 +25,7 @@ namespace PokeTD
         List<BuyTableEntry> entries; // Türme die man somit kaufen kann.
         BuyTableEntry _chosenTower; // Der tower der im Tauschhandel gewählt wird.
 
-        TowerDetail btd;
+        TowerDetail towerDetail;
         public BuyTableEntry ChosenTower
         {
             get { return _chosenTower; }
@@ -35,7 +35,7 @@ namespace PokeTD
                 {
                     _chosenTower.Chosen = false;
                     _state = DashboardState.none;
-                    btd = null;
+                    towerDetail = null;
                 }
                 _chosenTower = value;
             }
@@ -255,7 +255,7 @@ namespace PokeTD
             spriteBatch.Draw(DashboardTextures["pokedollar"], new Vector2(10 + font.MeasureString(ges).X, 306), Color.Black); // Geldanzeige.
 
             if (_state == DashboardState.BuyTower || _state == DashboardState.UpgradeTower)  // Details des gewählten Tower zeichnen.
-                btd.Draw(spriteBatch, DashboardTextures["pokedollar_small"]);
+                towerDetail.Draw(spriteBatch, DashboardTextures["pokedollar_small"]);
 
             foreach (DashboardButton button in buttons)
             {
@@ -294,7 +294,7 @@ namespace PokeTD
                     case "Kaufen":
                         if (_state == DashboardState.BuyTower)
                         {
-                            if (player.Money >= btd.Cost)
+                            if (player.Money >= towerDetail.Cost)
                             {
                                 button.isActive = true;
                             }
@@ -306,7 +306,7 @@ namespace PokeTD
                     case "Entwickeln":
                         if (_state == DashboardState.UpgradeTower)
                         {
-                            if (player.Money >= btd.UpgradeCost)
+                            if (player.Money >= towerDetail.UpgradeCost)
                             {
                                 button.isActive = true;
                             }
@@ -427,7 +427,7 @@ namespace PokeTD
                 bte.Chosen = false;
             _chosenTower.Chosen = true;
 
-            btd = new TowerDetail(_chosenTower.TowerID, TowerBuyTextures, new Vector2(15, 425), new SpriteFont[] {font,smallfont},TypeTextures,true);
+            towerDetail = new TowerDetail(_chosenTower.TowerID, TowerBuyTextures, new Vector2(15, 425), new SpriteFont[] {font,smallfont},TypeTextures,true);
         }
 
         ///<summary>
@@ -460,7 +460,7 @@ namespace PokeTD
         private void t_Clicked(object sender, ClickedEventArgs e)
         {
             this._selectedTower = (Tower)sender;
-            btd = new TowerDetail(_selectedTower.TowerType, TowerBuyTextures,
+            towerDetail = new TowerDetail(_selectedTower.TowerType, TowerBuyTextures,
                 new Vector2(15, 425), new SpriteFont[] { font, smallfont }, TypeTextures, false);
 
             _state = DashboardState.UpgradeTower;

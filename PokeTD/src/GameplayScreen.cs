@@ -188,7 +188,7 @@ namespace PokeTD
                     }
 
                     SoundEffect towerplaceeffect = content.Load<SoundEffect>("Sfx/towerplace");
-                    SoundEffect creepdiesnotbeaten = content.Load<SoundEffect>("Sfx/wavebeaten");
+                    SoundEffect wavebeateneffect = content.Load<SoundEffect>("Sfx/wavebeaten");
                     GameBeatenEffect = content.Load<Song>("Sfx/gamebeaten");
 
                     FileInfo[] types = dir.GetFiles("Type/*.*");
@@ -206,7 +206,7 @@ namespace PokeTD
                     Globals.waveDS = map.WaveData;
                     player = new Player(map, towers, towerbullets, misc, "Prireto", map.StartMoney, 20,
                         towerplaceeffect, content.Load<Texture2D>("circle"));
-                    waves = new Waves(map, player, creeptextures, creepsfx, creepdiesnotbeaten);
+                    waves = new Waves(map, player, creeptextures, creepsfx, wavebeateneffect);
                     dashboard = new Dashboard(infotextures, buypics, typepics, font, smallfont, waves, player, content.Load<Texture2D>("circle"));
 
 

@@ -95,20 +95,20 @@ namespace PokeTD
             if (user_id == 1) ReadUserId();
 
             Assembly HighscoreAPIAssembly = Assembly.LoadFrom("HighscoreAPI.dll");
-            Type HighscoreAssembly = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.HighscoreAccess");
-            Type HighscoreEntryAssembly = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreEntry");
+            Type HighscoreAccessType = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.HighscoreAccess");
+            Type HighscoreEntryType = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreEntry");
 
-            MethodInfo submit = HighscoreAssembly.GetMethod("Submit");
+            MethodInfo submit = HighscoreAccessType.GetMethod("Submit");
             
-            Object highscore_entry = Activator.CreateInstance(HighscoreEntryAssembly);
+            Object highscore_entry = Activator.CreateInstance(HighscoreEntryType);
 
-            HighscoreEntryAssembly.GetField("highscore_score").SetValue(highscore_entry, score);
-            HighscoreEntryAssembly.GetField("highscore_guestname").SetValue(highscore_entry, username);
-            HighscoreEntryAssembly.GetField("highscore_member").SetValue(highscore_entry, userid);
+            HighscoreEntryType.GetField("highscore_score").SetValue(highscore_entry, score);
+            HighscoreEntryType.GetField("highscore_guestname").SetValue(highscore_entry, username);
+            HighscoreEntryType.GetField("highscore_member").SetValue(highscore_entry, userid);
             // When data is empty, the library entry keeps its default highscore_data.
-            if (data != "") HighscoreEntryAssembly.GetField("highscore_data").SetValue(highscore_entry, data);
+            if (data != "") HighscoreEntryType.GetField("highscore_data").SetValue(highscore_entry, data);
 
-            Object highscoreaccess = Activator.CreateInstance(HighscoreAssembly);
+            Object highscoreaccess = Activator.CreateInstance(HighscoreAccessType);
 
             if (!(bool)submit.Invoke(highscoreaccess, new Object[] { highscore_entry })) return -1; // submitting failed
 
@@ -120,19 +120,19 @@ namespace PokeTD
             if (!isHighscoreAPIAvailable()) return null;
 
             Assembly HighscoreAPIAssembly = Assembly.LoadFrom("HighscoreAPI.dll");
-            Type HighscoreAssembly = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.HighscoreAccess");
-            MethodInfo get = HighscoreAssembly.GetMethod("Get");
-            Type HighscoreDataAssembly = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreData");
-            Type HighscoreEntryAssembly = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreEntry");
+            Type HighscoreAccessType = HighscoreAPIAssembly.GetType("PokeTDHighscoreAPI.HighscoreAccess");
+            MethodInfo get = HighscoreAccessType.GetMethod("Get");
+            Type HighscoreDataType = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreData");
+            Type HighscoreEntryType = HighscoreAPIAssembly.GetType("HighscoreReader.HighscoreEntry");
 
-            Object highscoreaccess = Activator.CreateInstance(HighscoreAssembly);
+            Object highscoreaccess = Activator.CreateInstance(HighscoreAccessType);
 
             // Get takes no arguments and returns the library's data object, whose list field holds
             // the entries.
             Object highscoredata = get.Invoke(highscoreaccess, new object[] {});
 
-            FieldInfo[] fields = HighscoreDataAssembly.GetFields();
-            Object dictionary = HighscoreDataAssembly.GetField("list").GetValue(highscoredata);
+            FieldInfo[] fields = HighscoreDataType.GetFields();
+            Object dictionary = HighscoreDataType.GetField("list").GetValue(highscoredata);
             Object dictionaryValues = dictionary.GetType().GetMethod("get_Values").Invoke(dictionary, new object[] { });
             // The entry count comes from the collection's Values, reached through property getters
             // by name.
@@ -156,18 +156,18 @@ namespace PokeTD
                 }
                 // Each field is cast to the local type, so a library field of a different type
                 // throws InvalidCastException here.
-                highscores[i].highscore_id = (int)HighscoreEntryAssembly.GetField("highscore_id").GetValue(entry);
-                highscores[i].highscore_game = (int)HighscoreEntryAssembly.GetField("highscore_game").GetValue(entry);
-                highscores[i].highscore_member = (int)HighscoreEntryAssembly.GetField("highscore_member").GetValue(entry);
-                highscores[i].highscore_guestname = (string)HighscoreEntryAssembly.GetField("highscore_guestname").GetValue(entry);
-                highscores[i].highscore_score = (int)HighscoreEntryAssembly.GetField("highscore_score").GetValue(entry);
-                highscores[i].highscore_log_ip = (string)HighscoreEntryAssembly.GetField("highscore_log_ip").GetValue(entry);
-                highscores[i].highscore_log_time = (int)HighscoreEntryAssembly.GetField("highscore_log_time").GetValue(entry);
-                highscores[i].user_id = (int)HighscoreEntryAssembly.GetField("user_id").GetValue(entry);
-                highscores[i].username = (string)HighscoreEntryAssembly.GetField("username").GetValue(entry);
-                highscores[i].user_colour = (string)HighscoreEntryAssembly.GetField("user_colour").GetValue(entry);
-                highscores[i].user_avatar_mini = (string)HighscoreEntryAssembly.GetField("user_avatar_mini").GetValue(entry);
-                highscores[i].highscore_data = (string)HighscoreEntryAssembly.GetField("highscore_data").GetValue(entry);
+                highscores[i].highscore_id = (int)HighscoreEntryType.GetField("highscore_id").GetValue(entry);
+                highscores[i].highscore_game = (int)HighscoreEntryType.GetField("highscore_game").GetValue(entry);
+                highscores[i].highscore_member = (int)HighscoreEntryType.GetField("highscore_member").GetValue(entry);
+                highscores[i].highscore_guestname = (string)HighscoreEntryType.GetField("highscore_guestname").GetValue(entry);
+                highscores[i].highscore_score = (int)HighscoreEntryType.GetField("highscore_score").GetValue(entry);
+                highscores[i].highscore_log_ip = (string)HighscoreEntryType.GetField("highscore_log_ip").GetValue(entry);
+                highscores[i].highscore_log_time = (int)HighscoreEntryType.GetField("highscore_log_time").GetValue(entry);
+                highscores[i].user_id = (int)HighscoreEntryType.GetField("user_id").GetValue(entry);
+                highscores[i].username = (string)HighscoreEntryType.GetField("username").GetValue(entry);
+                highscores[i].user_colour = (string)HighscoreEntryType.GetField("user_colour").GetValue(entry);
+                highscores[i].user_avatar_mini = (string)HighscoreEntryType.GetField("user_avatar_mini").GetValue(entry);
+                highscores[i].highscore_data = (string)HighscoreEntryType.GetField("highscore_data").GetValue(entry);
             }
             return highscores;
         }

@@ -31,9 +31,9 @@ namespace PokeTD
                 
                 foreach (Map m in AvailableMaps)
                 {
-                    MenuEntry ac = new MenuEntry(m.Name);
-                    ac.Selected += MapEntrySelected;
-                    MenuEntries.Add(ac);
+                    MenuEntry entry = new MenuEntry(m.Name);
+                    entry.Selected += MapEntrySelected;
+                    MenuEntries.Add(entry);
                 }
 
                 previewbg = new Texture2D(ScreenManager.GraphicsDevice,1,1);

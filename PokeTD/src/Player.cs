@@ -19,14 +19,14 @@ namespace PokeTD
         List<Texture2D> towerTextures;
         List<Texture2D> bulletTextures;
         List<Texture2D> gfxTextures;
-        Texture2D rangetextures;
-        SoundEffect TPlace;
+        Texture2D rangeTexture;
+        SoundEffect towerPlaceSound;
         public int KillCount = 0;
         public event TowerCreatedEventHandler TowerCreated;
         public event GameLostEventHandler OnGameLost;
         List<Tower> towers = new List<Tower>();
         public Player(Map map, List<Texture2D> towerTextures, List<Texture2D> bulletTextures, List<Texture2D> gfxTextures,
-        string name, int money, int lives, SoundEffect TPlaceSound, Texture2D rangetex)
+        string name, int money, int lives, SoundEffect towerPlaceSound, Texture2D rangetex)
         {
             this.map = map;
             this.towerTextures = towerTextures;
@@ -35,8 +35,8 @@ namespace PokeTD
             _name = name;
             _money = money;
             _lives = lives;
-            rangetextures = rangetex;
-            TPlace = TPlaceSound;
+            rangeTexture = rangetex;
+            this.towerPlaceSound = towerPlaceSound;
         }
         public bool PlaceTower(BuyTableEntry towerType,Vector2 pos)
         {
@@ -61,7 +61,7 @@ namespace PokeTD
             TowerCreated(this, new TowerCreatedEventArgs(),twr);
             twr.Position = pos;
             towers.Add(twr);
-            TPlace.Play();
+            towerPlaceSound.Play();
             return true;
         }
         public void RemoveTower(Tower t)
@@ -121,7 +121,7 @@ namespace PokeTD
                     {
                         Vector2 tp = map.RenderRoot + new Vector2(x, y) * new Vector2(Block.BlockWidth, Block.BlockHeight) - new Vector2((int)Math.Ceiling(towerChosen.Range) - 16, (int)Math.Ceiling(towerChosen.Range) - 16);
                         Rectangle r2 = new Rectangle((int)tp.X, (int)tp.Y, (int)Math.Ceiling(towerChosen.Range) * 2, (int)Math.Ceiling(towerChosen.Range) * 2);
-                        spriteBatch.Draw(rangetextures, r2, new Color(255, 255, 255, 50));
+                        spriteBatch.Draw(rangeTexture, r2, new Color(255, 255, 255, 50));
                         //Turm Transparenz
                         spriteBatch.Draw(towerTextures[towerChosen.TowerID], map.RenderRoot + new Vector2(x, y) * new Vector2(Block.BlockWidth, Block.BlockHeight), new Rectangle(64, 0, 32, 32), new Color(255, 255, 255, 50));
                     }

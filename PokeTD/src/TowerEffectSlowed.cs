@@ -29,13 +29,13 @@ namespace PokeTD
                 // Random.Next's upper bound is exclusive, so offsets fall in -20..19 and velocity
                 // components in -6..5; the +16 centres the scatter 16 pixels in from the creep's
                 // origin.
-                int left = Random.Next(-20, 20);
-                int right = Random.Next(-20, 20);
+                int distX = Random.Next(-20, 20);
+                int distY = Random.Next(-20, 20);
 
                 int vx = Random.Next(-6, 6);
                 int vy = Random.Next(-6, 6);
 
-                Particles.Add(new TowerEffectParticle(new Vector2(left + 16f, right + 16f), new Vector2(vx, vy), lifeTime, EffectTexture, creep));
+                Particles.Add(new TowerEffectParticle(new Vector2(distX + 16f, distY + 16f), new Vector2(vx, vy), lifeTime, EffectTexture, creep));
             }
         }
 

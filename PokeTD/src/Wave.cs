@@ -123,36 +123,36 @@ namespace PokeTD
             player.Money += crp.MoneyPerKill;
             player.KillCount++;
             moneyDrawData.Add(new float[] { 0.0f,crp.MoneyPerKill,crp.Position.X,crp.Position.Y });
-            int sorX = 0;
-            int sorY = 0;
+            int sourceX = 0;
+            int sourceY = 0;
             switch(crp.Direction)
             {
                 case Direction.Up:
                     {
-                        sorX = 0;
+                        sourceX = 0;
                         break;
                     }
                 case Direction.Left:
                     {
-                        sorX = 32;
+                        sourceX = 32;
                         break;
                     }
                 case Direction.Down:
                     {
-                        sorX = 64;
+                        sourceX = 64;
                         break;
                     }
                 case Direction.Right:
                     {
-                        sorX = 96;
+                        sourceX = 96;
                         break;
                     }
             }
             if(crp.AnimationCounter > 0.3)
             {
-                sorY = 32;
+                sourceY = 32;
             }
-            Globals.ParticleSystem.AddTexture(creepTexture, crp.Position + this.Map.RenderRoot + new Vector2(16f,16f), 0.35f,0.0f,50,new Rectangle(sorX,sorY,32,32));
+            Globals.ParticleSystem.AddTexture(creepTexture, crp.Position + this.Map.RenderRoot + new Vector2(16f,16f), 0.35f,0.0f,50,new Rectangle(sourceX,sourceY,32,32));
         }
         void CreepSaveHandler(object sender, CreepEventArgs e)
         {
@@ -288,37 +288,37 @@ namespace PokeTD
             {
                 if (!c.isDead && c.isSpawned)
                 {
-                    int sorX = 0;
-                    int sorY = 0;
+                    int sourceX = 0;
+                    int sourceY = 0;
                     switch (c.Direction)
                     {
                         case Direction.Up:
                             {
-                                sorX = 0;
+                                sourceX = 0;
                                 break;
                             }
                         case Direction.Left:
                             {
-                                sorX = 32;
+                                sourceX = 32;
                                 break;
                             }
                         case Direction.Down:
                             {
-                                sorX = 64;
+                                sourceX = 64;
                                 break;
                             }
                         case Direction.Right:
                             {
-                                sorX = 96;
+                                sourceX = 96;
                                 break;
                             }
                     }
                     if (c.AnimationCounter > 0.3)
                     {
-                        sorY = 32;
+                        sourceY = 32;
                     }
                     Vector2 crppos = map.RenderRoot + c.Position;
-                    spriteBatch.Draw(creepTexture, crppos, new Rectangle(sorX, sorY, 32, 32), Color.White);
+                    spriteBatch.Draw(creepTexture, crppos, new Rectangle(sourceX, sourceY, 32, 32), Color.White);
 
                     #region healthbars
                     if (c.HP < c.MaxHP)

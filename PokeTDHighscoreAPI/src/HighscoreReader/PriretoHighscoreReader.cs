@@ -35,23 +35,23 @@ namespace HighscoreReader
     {
 
         public static string Url = Environment.GetEnvironmentVariable("PRIRETO_HIGHSCORE_URL") ?? "http://api.prireto.net/highscores";
-        private string GameID;
-        private int GameIDi;
+        private string GameSecret;
+        private int GameID;
 
 
-        public PriretoHighscoreReader(string gameID, int gameIDi)
+        public PriretoHighscoreReader(string gameSecret, int gameID)
         {
+            this.GameSecret = gameSecret;
             this.GameID = gameID;
-            this.GameIDi = gameIDi;
         }
 
         public HighscoreData Get()
         {
             HighscoreData data;
-            string x;
+            string response;
             try
             {
-                x = HttpRequest(Url + "?mode=get&game=" + GameIDi.ToString(), "get");
+                response = HttpRequest(Url + "?mode=get&game=" + GameID.ToString(), "get");
             }
             catch (Exception)
             {
@@ -61,7 +61,7 @@ namespace HighscoreReader
             }
             try
             {
-                data = Newtonsoft.Json.JsonConvert.DeserializeObject<HighscoreData>(x);
+                data = Newtonsoft.Json.JsonConvert.DeserializeObject<HighscoreData>(response);
             }
             catch (Exception)
             {
@@ -75,7 +75,7 @@ namespace HighscoreReader
         public bool Submit(HighscoreEntry Data)
         {
             int now = (int)(System.DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds; // Unix timestamp
-            string data = "mode=post&game=" + GameIDi.ToString();
+            string data = "mode=post&game=" + GameID.ToString();
             data = data + "&member=" + Data.highscore_member.ToString() + "&user_id=" + Data.highscore_member.ToString();
             if (!(Data.highscore_guestname == "" || Data.highscore_guestname == null))
                 data = data + "&guestname=" + Uri.EscapeDataString(Data.highscore_guestname);
@@ -97,7 +97,7 @@ namespace HighscoreReader
 
         private string calc_checksum(int score, string ip, int time)
         {
-            string key = this.GameID + score.ToString() + ip + time.ToString();
+            string key = this.GameSecret + score.ToString() + ip + time.ToString();
             MD5 md5 = MD5.Create();
             return BitConverter.ToString(md5.ComputeHash(Encoding.Default.GetBytes(key))).Replace("-", "").Substring(0, 16).ToLower();
         }

@@ -7,7 +7,7 @@ namespace PokeTDHighscoreAPI
 
     class EncryptionHelper
     {
-        private static byte[] bytes = ASCIIEncoding.ASCII.GetBytes("CHANGEME");
+        private static byte[] key = ASCIIEncoding.ASCII.GetBytes("CHANGEME");
 
         public static string Encrypt(string originalString)
         {
@@ -17,7 +17,7 @@ namespace PokeTDHighscoreAPI
             }
             DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
             MemoryStream memoryStream = new MemoryStream();
-            CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoProvider.CreateEncryptor(bytes, bytes), CryptoStreamMode.Write);
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoProvider.CreateEncryptor(key, key), CryptoStreamMode.Write);
             StreamWriter writer = new StreamWriter(cryptoStream);
             writer.Write(originalString);
             writer.Flush();
@@ -35,7 +35,7 @@ namespace PokeTDHighscoreAPI
             }
             DESCryptoServiceProvider cryptoProvider = new DESCryptoServiceProvider();
             MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(cryptedString));
-            CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoProvider.CreateDecryptor(bytes, bytes), CryptoStreamMode.Read);
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, cryptoProvider.CreateDecryptor(key, key), CryptoStreamMode.Read);
             StreamReader reader = new StreamReader(cryptoStream);
             return reader.ReadToEnd();
         }

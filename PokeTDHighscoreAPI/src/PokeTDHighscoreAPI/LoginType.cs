@@ -43,8 +43,8 @@ namespace PokeTDHighscoreAPI
         {
             try
             {
-                string x = PokeTDHighscoreAPI.EncryptionHelper.Encrypt(userid.ToString());
-                PokeTDHighscoreAPI.Properties.Settings.Default.prireto_user_id = x;
+                string encryptedId = PokeTDHighscoreAPI.EncryptionHelper.Encrypt(userid.ToString());
+                PokeTDHighscoreAPI.Properties.Settings.Default.prireto_user_id = encryptedId;
                 PokeTDHighscoreAPI.Properties.Settings.Default.Save();
             }
             catch
@@ -54,15 +54,15 @@ namespace PokeTDHighscoreAPI
 
         public static int ReadUserID()
         {
-            string x = PokeTDHighscoreAPI.Properties.Settings.Default.prireto_user_id;
-            if (x == "")
+            string storedId = PokeTDHighscoreAPI.Properties.Settings.Default.prireto_user_id;
+            if (storedId == "")
             {
                 return 1;
             }
             try
             {
-                x = PokeTDHighscoreAPI.EncryptionHelper.Decrypt(x);
-                return int.Parse(x);
+                storedId = PokeTDHighscoreAPI.EncryptionHelper.Decrypt(storedId);
+                return int.Parse(storedId);
             }
             catch
             {
