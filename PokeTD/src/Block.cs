@@ -51,12 +51,12 @@ namespace PokeTD
         public int X
         {
             get { return (int)Position.X; }
-            set { _Position.X = (int)value; }
+            set { _Position.X = value; }
         }
         public int Y
         {
             get { return (int)Position.Y; }
-            set { _Position.Y = (int)value; }
+            set { _Position.Y = value; }
         }
         public bool HasTower
         {

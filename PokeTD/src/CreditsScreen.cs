@@ -1,4 +1,6 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace PokeTD
@@ -19,9 +21,9 @@ namespace PokeTD
                 "Server Helper\n" +
                 "Music Composer\n";
 
-        Microsoft.Xna.Framework.Content.ContentManager content;
-        Microsoft.Xna.Framework.Graphics.Texture2D backgroundTexture, backgroundLayer;
-        Microsoft.Xna.Framework.Graphics.SpriteFont font;
+        ContentManager content;
+        Texture2D backgroundTexture, backgroundLayer;
+        SpriteFont font;
         
         InputAction inputExit;
 
@@ -36,10 +38,10 @@ namespace PokeTD
         {
             if (!instancePreserved)
             {
-                Microsoft.Xna.Framework.Content.ContentManager content = ScreenManager.Game.Content;
-                this.font = content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("SegoeUIMono");
-                backgroundTexture = content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Menu\\background");
-                backgroundLayer = new Microsoft.Xna.Framework.Graphics.Texture2D(ScreenManager.Game.GraphicsDevice, 1, 1);
+                ContentManager content = ScreenManager.Game.Content;
+                this.font = content.Load<SpriteFont>("SegoeUIMono");
+                backgroundTexture = content.Load<Texture2D>("Menu\\background");
+                backgroundLayer = new Texture2D(ScreenManager.Game.GraphicsDevice, 1, 1);
                 backgroundLayer.SetData<Color>(new[] { new Color(0, 0, 20, 200) });
             }
         }
@@ -59,17 +61,17 @@ namespace PokeTD
 
         public override void Draw(GameTime gameTime)
         {
-            Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
-            Microsoft.Xna.Framework.Graphics.SpriteFont font = this.ScreenManager.Font;
-            Microsoft.Xna.Framework.Graphics.Viewport viewport = this.ScreenManager.GraphicsDevice.Viewport;
+            SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
+            SpriteFont font = this.ScreenManager.Font;
+            Viewport viewport = this.ScreenManager.GraphicsDevice.Viewport;
             Rectangle bounds = new Rectangle(0, 0, viewport.Width, viewport.Height);
 
             spriteBatch.Begin();
             spriteBatch.Draw(backgroundTexture, bounds, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha));
             spriteBatch.Draw(backgroundLayer, new Rectangle(40, 40, viewport.Width - 80, viewport.Height - 80), Color.White);
 
-            spriteBatch.DrawString(font, text, new Microsoft.Xna.Framework.Vector2(50f, 50f), Color.White);
-            spriteBatch.DrawString(font, text2, new Microsoft.Xna.Framework.Vector2(450f, 50f), Color.White);
+            spriteBatch.DrawString(font, text, new Vector2(50f, 50f), Color.White);
+            spriteBatch.DrawString(font, text2, new Vector2(450f, 50f), Color.White);
 
             spriteBatch.End();
         }

@@ -74,12 +74,12 @@ namespace PokeTD
         public int X
         {
             get { return (int)Position.X; }
-            set { _Position.X = (int)value; }
+            set { _Position.X = value; }
         }
         public int Y
         {
             get { return (int)Position.Y; }
-            set { _Position.Y = (int)value; }
+            set { _Position.Y = value; }
         }
         public Vector2 Center { get { return Position + new Vector2(Block.BlockWidth/2, Block.BlockHeight/2); } }
         public bool isDead { get { return _isDead; } set { _isDead = value; } }
@@ -147,7 +147,6 @@ namespace PokeTD
             this._SpawnCount = SpawnCount;
             this._SpawnID = SpawnID;
             this._moneyPerKill = mpk;
-            return;
         }
     }
 }

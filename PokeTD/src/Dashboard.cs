@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using System.Data;
 using PokeData;
 
 namespace PokeTD
@@ -386,18 +385,17 @@ namespace PokeTD
             entries.Clear();
             int count = 0;
 
-            foreach (DataRow row in tempRows)
+            foreach (WavesDS.TowersRow t in tempRows)
             {
-                WavesDS.TowersRow t = (WavesDS.TowersRow) row;
                 BuyTableEntry toEnter;
                 if (count < 3)
                 {
-                    toEnter = new BuyTableEntry(TowerBuyTextures["buy" + (t).id],
+                    toEnter = new BuyTableEntry(TowerBuyTextures["buy" + t.id],
                         t.Name, t.id, new Vector2(15 + count * 92, 15), smallfont, _chosenframe,t.Cost,t.Range);
                 }
                 else
                 {
-                    toEnter = new BuyTableEntry(TowerBuyTextures["buy" + (t).id],
+                    toEnter = new BuyTableEntry(TowerBuyTextures["buy" + t.id],
                         t.Name, t.id, new Vector2(15 + (count - 3) * 92, 125), smallfont, _chosenframe, t.Cost, t.Range);
                 }
 

@@ -165,7 +165,6 @@ namespace PokeTD
                         towerbullets.Add(content.Load<Texture2D>("Tower/bullets/bullet" + i));
                     }
 
-                    DirectoryInfo rootd = new DirectoryInfo(content.RootDirectory);
                     towerfiles = dir.GetFiles("Tower/Buypics/*.*");
                     Dictionary<string, Texture2D> buypics = new Dictionary<string, Texture2D>();
                     foreach (FileInfo fi in towerfiles)

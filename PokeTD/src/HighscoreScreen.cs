@@ -255,8 +255,6 @@ namespace PokeTD
             if (input == null)
                 throw new ArgumentNullException("input");
 
-            KeyboardState keyboardState = input.CurrentKeyboardState;
-            GamePadState gamePadState = input.CurrentGamePadState;
             MouseState mouseState = input.CurrentMouseState;
 
             if (inputExit.Evaluate(input))
@@ -265,7 +263,6 @@ namespace PokeTD
             }
 
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            Rectangle safeArea = new Rectangle(0, 0, viewport.Width, viewport.Height);
 
             int count = Data.Length;
             
@@ -320,14 +317,6 @@ namespace PokeTD
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, false);
-
-
-            if (IsActive)
-            {
-
-                MouseState mouse = Mouse.GetState();
-                Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
-            }
         }
 
 

@@ -131,14 +131,12 @@ namespace PokeTD
             // the entries.
             Object highscoredata = get.Invoke(highscoreaccess, new object[] {});
 
-            FieldInfo[] fields = HighscoreDataType.GetFields();
             Object dictionary = HighscoreDataType.GetField("list").GetValue(highscoredata);
             Object dictionaryValues = dictionary.GetType().GetMethod("get_Values").Invoke(dictionary, new object[] { });
             // The entry count comes from the collection's Values, reached through property getters
             // by name.
             int countHighscore = (int)dictionaryValues.GetType().GetMethod("get_Count").Invoke(dictionaryValues, new Object[] { });
             HighscoreEntry[] highscores = new HighscoreEntry[countHighscore];
-            MethodInfo[] methods = dictionary.GetType().GetMethods();
             for (int i = 0; i < countHighscore; i++)
             {
                 highscores[i] = new HighscoreEntry();

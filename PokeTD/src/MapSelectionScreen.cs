@@ -159,8 +159,8 @@ namespace PokeTD
 
                 Texture2D previewTex = AvailableMaps[SelectedEntry].DrawToTexture(device);
 
-                float ratioY = (float)previewTex.Height / (float)(device.Viewport.Height - (300+10));
-                float ratioX = (float)previewTex.Width / (float)(device.Viewport.Width - (75 + maxWidth));
+                float ratioY = (float)previewTex.Height / (device.Viewport.Height - (300+10));
+                float ratioX = (float)previewTex.Width / (device.Viewport.Width - (75 + maxWidth));
 
                 int ratio = (int)Math.Ceiling(Math.Max(ratioX, ratioY));
 

@@ -109,9 +109,8 @@ namespace PokeTD
                 PixelTexture.SetData(new Color[] { Color.White });
             }
 
-            foreach (Particle pr in Particles)
+            foreach (Particle p in Particles)
             {
-                Particle p = pr;
                 spriteBatch.Draw(PixelTexture, new Rectangle((int)p.Position.X, (int)p.Position.Y, 1, 1), p.Color);
             }
         }

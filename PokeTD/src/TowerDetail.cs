@@ -56,8 +56,7 @@ namespace PokeTD
         List<Texture2D> TypeTextures;
         public TowerDetail(int TID,Dictionary<string,Texture2D> towertex,Vector2 renderRoot,SpriteFont[] fnts,List<Texture2D> tt,bool buy)
         {
-            var drw = Globals.waveDS.Towers.Where(a => a.id == TID);
-            towerrow = drw.First();
+            towerrow = Globals.waveDS.Towers.Where(a => a.id == TID).First();
             _towerTexture = towertex["buy" + (towerrow["id"]).ToString()];
             fonts = fnts;
             RenderRoot = renderRoot;
@@ -67,9 +66,8 @@ namespace PokeTD
             TypeTextures = tt;
             if((int)towerrow["UpgradeTo"] != -1)
             {
-                var drw2 = Globals.waveDS.Towers.Where(a => a.id == (int)towerrow["UpgradeTo"]);
                 canUpgrade = true;
-                uptowerrow = drw2.First();
+                uptowerrow = Globals.waveDS.Towers.Where(a => a.id == (int)towerrow["UpgradeTo"]).First();
                 _upgradeCost = (int)uptowerrow["Cost"];
             }
         }

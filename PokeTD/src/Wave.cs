@@ -328,11 +328,10 @@ namespace PokeTD
                             healthbarTexture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
                             healthbarTexture.SetData<Color>(new Color[] { Color.White });
                         }
-                        Texture2D tex = healthbarTexture;
                         Rectangle s1 = new Rectangle((int)crppos.X + 4, (int)crppos.Y, 24, 4);
                         Rectangle s2 = new Rectangle((int)crppos.X + 4, (int)crppos.Y, (int)(c.HP * 24f / c.MaxHP), 4);
-                        spriteBatch.Draw(tex, s1, Color.Red);
-                        spriteBatch.Draw(tex, s2, Color.Green);
+                        spriteBatch.Draw(healthbarTexture, s1, Color.Red);
+                        spriteBatch.Draw(healthbarTexture, s2, Color.Green);
                     }
                     #endregion
 
