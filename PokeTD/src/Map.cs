@@ -231,7 +231,7 @@ namespace PokeTD
                 {
                     Block block = GetBlock(x, y);
                     Texture2D texture = WorldTextures[block.TileID];
-                    spriteBatch.Draw(texture, new Rectangle(x * 32 + (int)RenderRoot.X, y * 32 + (int)RenderRoot.Y, 32, 32), Color.White);
+                    spriteBatch.Draw(texture, new Rectangle(x * Block.BlockWidth + (int)RenderRoot.X, y * Block.BlockHeight + (int)RenderRoot.Y, Block.BlockWidth, Block.BlockHeight), Color.White);
                 }
             }
         }
@@ -353,7 +353,7 @@ namespace PokeTD
 
         public Texture2D DrawToTexture(GraphicsDevice device)
         {
-            Texture2D t = new Texture2D(device, Width * 32, Height * 32);
+            Texture2D t = new Texture2D(device, Width * Block.BlockWidth, Height * Block.BlockHeight);
 
             for (int x = 0; x < Width; x++)
             {
@@ -364,7 +364,7 @@ namespace PokeTD
                     Color[] cs = new Color[texture.Height * texture.Width];
                     texture.GetData<Color>(cs);
 
-                    t.SetData<Color>(0, new Rectangle(x * 32, y * 32, texture.Width, texture.Height), cs, 0, cs.Length);
+                    t.SetData<Color>(0, new Rectangle(x * Block.BlockWidth, y * Block.BlockHeight, texture.Width, texture.Height), cs, 0, cs.Length);
                 }
             }
 

@@ -236,14 +236,14 @@ namespace PokeTD
                                 {
                                     Creeps[i].AnimationCounter = 0;
                                 }
-                                if (Vector2.Distance(Creeps[i].Position, Creeps[i].Path[0] * 32) < (float)Creeps[i].Speed / 10.0)
+                                if (Vector2.Distance(Creeps[i].Position, Creeps[i].Path[0] * new Vector2(Block.BlockWidth, Block.BlockHeight)) < (float)Creeps[i].Speed / 10.0)
                                 {
-                                    Creeps[i].Position = Creeps[i].Path[0] * 32;
+                                    Creeps[i].Position = Creeps[i].Path[0] * new Vector2(Block.BlockWidth, Block.BlockHeight);
                                     Creeps[i].Path.RemoveAt(0);
                                 }
                                 else
                                 {
-                                    Vector2 move = Creeps[i].Path[0] * 32 - Creeps[i].Position;
+                                    Vector2 move = Creeps[i].Path[0] * new Vector2(Block.BlockWidth, Block.BlockHeight) - Creeps[i].Position;
                                     move.Normalize();
                                     if (move == new Vector2(1, 0))
                                         Creeps[i].Direction = Direction.Right;
